@@ -63,9 +63,9 @@ namespace VelviLor
                         Console.WriteLine(ex.InnerException.Message);
                         Console.WriteLine("Type 'Y' and press enter to retry. Anything else to exit.");
                         String y = Console.ReadLine();
-                        // Bitwise OR with 96 sets the lowercase bit, so both 'Y' and 'y' count as
+                        // Bitwise OR with 32 sets the lowercase bit, so both 'Y' and 'y' count as
                         // a request to retry.
-                        if (String.IsNullOrEmpty(y) || (y[0] | 96) != 'y')
+                        if (String.IsNullOrEmpty(y) || (y[0] | 32) != 'y')
                         {
                             getInfo = false; // exit
                         }
@@ -106,7 +106,7 @@ namespace VelviLor
                             Console.WriteLine(ex.InnerException.Message);
                             Console.WriteLine("Type 'Y' and press enter to retry. Anything else to exit.");
                             String y = Console.ReadLine();
-                            if (String.IsNullOrEmpty(y) || (y[0] | 96) != 'y')
+                            if (String.IsNullOrEmpty(y) || (y[0] | 32) != 'y')
                             {
                                 getInfo = false; // exit
                             }
@@ -140,7 +140,7 @@ namespace VelviLor
                                 Console.WriteLine("Type 'Y' and press enter to retry. Anything else to exit.");
 
                                 String y = Console.ReadLine();
-                                if (String.IsNullOrEmpty(y) || (y[0] | 96) != 'y')
+                                if (String.IsNullOrEmpty(y) || (y[0] | 32) != 'y')
                                 {
                                     getInfo = false; // exit
                                 }

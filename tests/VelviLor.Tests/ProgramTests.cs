@@ -52,6 +52,7 @@ namespace VelviLor.Tests
         [InlineData("y\ny\n", 4)]
         [InlineData("\n", 2)]
         [InlineData("", 2)]
+        [InlineData("9\n", 2)]
         public void PromptRetriesOnlyOnY(String input, int attempts)
         {
             Assert.Equal(2, Run(input, out String output, "unit-1", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lic")));
